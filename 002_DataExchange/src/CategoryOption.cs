@@ -1,0 +1,12 @@
+namespace DataExchange
+{
+    using Common;
+
+    public class CategoryOption : CardDataOption
+    {
+        public CategoryOption(IApplication application)
+            : base(application, typeof(string))
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common {
+
+	/// <summary>
+	/// Looks up a dynamic window by name.
+	/// </summary>
+	public interface IDynamicWindowFactory {
+	
+		IDynamicWindow GetWindow(string name);
+	}
+}
