@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 using Common;
 using GalaSoft.MvvmLight;
-using Database.DataModel;
 using Database;
-using Database.Exchange;
 
 namespace CardboxLearning
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Linq;
 using System.Linq;
 using Castle.Core.Logging;
-using NodeViewModel;
 using Database;
 
 namespace CardboxLearning
@@ -24,6 +23,7 @@ namespace CardboxLearning
 			connectionDisposed = false;
 		}
 		public ILogger Logger { get; set; } = NullLogger.Instance;
+		public INodeManager NodeManager { get; set; }
 
 		public void SelectCardbox(Cardbox cardbox)
 		{

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Common;
-using Common.Library;
-using Common.Settings;
 using Database;
 
 namespace CardboxLearning

@@ -343,7 +343,7 @@ namespace CardboxLearning
             helper.StripScripts();
 
             // Insert CDN
-            if (settings.MathJax != MathJax.Off)
+            if (settings.MathJax != MathJax.None)
             {
                 helper.InsertCdn(MathJaxUrl);
             }
@@ -487,7 +487,7 @@ namespace CardboxLearning
                 {
                     case MathJax.Local:
                         return LocalMathJaxUrl;
-                    case MathJax.Cdn:
+                    case MathJax.CDN:
                         return CdnMathJaxUrl;
                     default:
                         return "";

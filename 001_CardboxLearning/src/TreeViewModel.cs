@@ -3,12 +3,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Castle.Core.Logging;
 using Common;
-using Common.Legacy;
-using Common.Logging;
-using Common.Multilingual;
-using Common.Settings;
 using Database;
-using Database.Exchange;
 using GalaSoft.MvvmLight;
 using Microsoft.Win32;
 

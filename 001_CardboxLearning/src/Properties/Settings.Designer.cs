@@ -5,8 +5,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
 using Common;
-using Common.Events;
-using Common.Services.StateClient;
 
 namespace CardboxLearning.Properties
 {

@@ -1,9 +1,0 @@
-namespace TinyMceControl
-{
-    /// <summary>
-    /// Interaction logic for TinyMceControl.xaml
-    /// </summary>
-    public partial class TinyMceControl : TinyMceControlBase.TinyMceControlBase
-    {
-    }
-}
