@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using TinyMceControlBase;
@@ -59,6 +60,13 @@ namespace TinyMceControl
         {
         }
 
+        protected override void AddContextMenuHandler()
+        {
+            // The document is reached through its script interface, so no interop assembly is needed.
+            dynamic document = this.webBrowserControl.Document;
+            document.oncontextmenu = new ScriptCallback(this.TinyMceControl_oncontextmenu);
+        }
+
         public override void GoBack()
         {
             this.webBrowserControl.GoBack();
@@ -104,6 +112,26 @@ namespace TinyMceControl
         {
             // HtmlContent is left unchanged, so the rebuilt display page drops the edits.
             EditorMode = false;
+        }
+    }
+
+    /// <summary>
+    /// A function the page's script calls: its default member runs the handler.
+    /// </summary>
+    [ComVisible(true)]
+    public class ScriptCallback
+    {
+        private readonly Func<bool> handler;
+
+        public ScriptCallback(Func<bool> handler)
+        {
+            this.handler = handler;
+        }
+
+        [DispId(0)]
+        public bool Invoke()
+        {
+            return this.handler();
         }
     }
 }

@@ -16,11 +16,11 @@ namespace TinyMceControlBase
     public abstract class TinyMceControlBase : UserControl, INotifyPropertyChanged, ITinyMceControl
     {
         /// <summary>
-        /// The default is every Plugins flag except media and textcolor.
+        /// The default is every Plugins flag except TextColor.
         /// </summary>
         public static readonly DependencyProperty PluginsProperty =
             DependencyProperty.Register(nameof(Plugins), typeof(Plugins), typeof(TinyMceControlBase),
-                new FrameworkPropertyMetadata(~(Plugins.media | Plugins.textcolor),
+                new FrameworkPropertyMetadata(~Plugins.TextColor,
                     FrameworkPropertyMetadataOptions.None, ParameterChanged));
 
         public static readonly DependencyProperty ToolbarsProperty =
@@ -29,7 +29,7 @@ namespace TinyMceControlBase
 
         public static readonly DependencyProperty SkinProperty =
             DependencyProperty.Register(nameof(Skin), typeof(Skin), typeof(TinyMceControlBase),
-                new FrameworkPropertyMetadata(Skin.Pepper_Grinder, FrameworkPropertyMetadataOptions.None,
+                new FrameworkPropertyMetadata(Skin.PepperGrinder, FrameworkPropertyMetadataOptions.None,
                     ParameterChanged));
 
         public static readonly DependencyProperty StatusbarProperty =
@@ -456,16 +456,16 @@ namespace TinyMceControlBase
                 string temp = "";
                 switch (this.Skin)
                 {
-                    case Skin.charcoal:
+                    case Skin.Charcoal:
                         temp = "charcoal";
                         break;
-                    case Skin.Pepper_Grinder:
+                    case Skin.PepperGrinder:
                         temp = "pepper-grinder";
                         break;
-                    case Skin.tundora:
+                    case Skin.Tundora:
                         temp = "tundora";
                         break;
-                    case Skin.xenmce:
+                    case Skin.Xenmce:
                         temp = "xenmce";
                         break;
                     // Any Skin value without its own case maps to "lightgray".
@@ -482,19 +482,19 @@ namespace TinyMceControlBase
             get
             {
                 string temp = "";
-                // For example, UndoRedo plus List gives toolbar: "undo redo | bullist numlist | ",
+                // For example, Undo plus Lists gives toolbar: "undo redo | bullist numlist | ",
                 // with the trailing separator kept.
-                if ((this.Toolbars & Toolbars.UndoRedo) != 0)
+                if ((this.Toolbars & Toolbars.Undo) != 0)
                     temp += "undo redo | ";
-                if ((this.Toolbars & Toolbars.FormatSelect) != 0)
+                if ((this.Toolbars & Toolbars.Fonts) != 0)
                     temp += "styleselect fontselect fontsizeselect | ";
-                if ((this.Toolbars & Toolbars.Format) != 0)
+                if ((this.Toolbars & Toolbars.Formatting) != 0)
                     temp += "bold italic forecolor backcolor | ";
-                if ((this.Toolbars & Toolbars.Align) != 0)
+                if ((this.Toolbars & Toolbars.Justify) != 0)
                     temp += "alignleft aligncenter alignright alignjustify indent outdent | ";
-                if ((this.Toolbars & Toolbars.List) != 0)
+                if ((this.Toolbars & Toolbars.Lists) != 0)
                     temp += "bullist numlist | ";
-                if ((this.Toolbars & Toolbars.MediaControl) != 0)
+                if ((this.Toolbars & Toolbars.Objects) != 0)
                     temp += "hr link image emoticons | ";
 
                 return string.Format("toolbar: \"{0}\", \n", temp);
