@@ -56,6 +56,18 @@ namespace CardboxLearning
                 .LifestyleTransient()
 					.Named("SaveFileDialog"));
 
+			foreach (var window in new[] { typeof(CommonSettingsWindow), typeof(TinyMceSettingsWindow), typeof(MathEditorWindow), typeof(MultimediaWindow) })
+			{
+				container.Register(Component.For<IDynamicWindow>()
+					.ImplementedBy<DynamicWindowProxy>()
+						.DependsOn(Dependency.OnValue<Type>(window))
+					.LifestyleTransient()
+						.Named(window.Name));
+			}
+
+			container.Register(Component.For<MathEditorViewModel>()
+					.Named("MathEditorViewModel"));
+
 			// GetWindow on this factory looks proxies up by the names registered above, so those
 			// names must match the strings the view models pass in.
 			container.Register(Component.For<IDynamicWindowFactory>()

@@ -65,5 +65,15 @@ namespace CardboxLearning
             });
         }
         #endregion
+
+        /// <summary>
+        /// Plays the sound file in the window's media element.
+        /// </summary>
+        public void Play(string file)
+        {
+            mediaElement.Source = new System.Uri(file);
+            mediaElement.Stop();
+            mediaElement.Play();
+        }
     }
 }

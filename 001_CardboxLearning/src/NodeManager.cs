@@ -60,7 +60,7 @@ namespace CardboxLearning {
 			if (lookup && nodes.ContainsKey(contentItem)) {
 				return nodes[contentItem];
 			} else {
-				INodeViewModel node = new NodeViewModel(contentItem);
+				INodeViewModel node = new NodeViewModel(contentItem, this);
 				// Dictionary.Add throws if a node already exists for this item, which can happen
 				// when lookup is false.
 				nodes.Add(contentItem, node);

@@ -465,6 +465,7 @@ namespace CardboxLearning
         {
             if (anyNewFiles && settings.UseDokanFs)
             {
+                BlobFileSystem.Refresh();
             }
         }
 

@@ -18,7 +18,9 @@ namespace Database
 
         public Compartment()
         {
-            recordCards = new EntitySet<CardboxRecordCard>(c => c.Compartment = this, c => c.Compartment = null);
+            recordCards = new EntitySet<CardboxRecordCard>(
+                c => { c.Compartment = this; FirePropertyChanged(nameof(CardCount)); },
+                c => { c.Compartment = null; FirePropertyChanged(nameof(CardCount)); });
         }
 
         [Column(IsPrimaryKey = true, IsDbGenerated = true, DbType = "Int NOT NULL IDENTITY", AutoSync = AutoSync.OnInsert)]
