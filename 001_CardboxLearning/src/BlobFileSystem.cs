@@ -85,14 +85,18 @@ namespace CardboxLearning
         {
             id = 0;
             extension = null;
-            var folder = Path.GetDirectoryName(path ?? "");
-            if (!string.Equals(folder, BlobFolder, StringComparison.OrdinalIgnoreCase) &&
-                !string.Equals(folder, BlobFolder.Replace('\\', Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
+            var parts = (path ?? "").Split('\\');
+            if (parts.Length != 3 || parts[0] != "" || !string.Equals("\\" + parts[1], BlobFolder, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
-            extension = Path.GetExtension(path);
-            return int.TryParse(Path.GetFileNameWithoutExtension(path), out id) && id > 0 && extension.Length > 1;
+            var dot = parts[2].LastIndexOf('.');
+            if (dot <= 0 || dot == parts[2].Length - 1)
+            {
+                return false;
+            }
+            extension = parts[2].Substring(dot);
+            return int.TryParse(parts[2].Substring(0, dot), out id) && id > 0;
         }
 
         private static BlobFileSystem Mount(IStreamProvider streamProvider)
