@@ -67,12 +67,13 @@ namespace Database
                         this.ExecuteSql(string.Format("ALTER TABLE [{0}] ADD [{1}] {2}{3}", name, column, type, constraint));
                         continue;
                     }
-                    var length = member.DeclaringType.Type.GetLinqColumnLength(member.Name);
-                    if (length > 0 && dbType.StartsWith("NVarChar", StringComparison.OrdinalIgnoreCase))
+                    if (!dbType.StartsWith("NVarChar(", StringComparison.OrdinalIgnoreCase) || dbType.IndexOf("MAX", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        length *= 2;
+                        continue;
                     }
-                    if (length > 0 && this.GetSqlColumnLength(name, column) < length)
+                    // sp_columns gives the length of an nvarchar column in bytes.
+                    var length = member.DeclaringType.Type.GetLinqColumnLength(member.Name) * 2;
+                    if (this.GetSqlColumnLength(name, column) < length)
                     {
                         this.ExecuteSql(string.Format("ALTER TABLE [{0}] ALTER COLUMN [{1}] {2}", name, column, dbType));
                     }
