@@ -306,11 +306,6 @@ namespace CardboxLearning
             return Sibling(-1);
         }
 
-        public override string ToString()
-        {
-            return Name;
-        }
-
         private INodeViewModel Node(IContentItem item)
         {
             var node = nodeManager.GetUniqueInstance(item);
