@@ -55,7 +55,8 @@ namespace CardboxLearning
         public IRecordCardViewModel RecordCard { get; private set; }
 
         /// <summary>
-        /// The selected node; a record card node is attached to the record card view model.
+        /// The selected node; in the editing mode a record card node is attached to the record card
+        /// view model.
         /// </summary>
         public INodeViewModel SelectedGroup
         {
@@ -64,7 +65,7 @@ namespace CardboxLearning
             {
                 if (value == selectedGroup) return;
                 selectedGroup = value;
-                if (value?.ContentItem is RecordCard recordCard)
+                if (value?.ContentItem is RecordCard recordCard && Settings.UIMode == UIMode.Editing)
                 {
                     RecordCard.Attach(recordCard);
                 }
