@@ -167,6 +167,8 @@ namespace CardboxLearning
                 if (!linqContext.DatabaseExists())
                 {
                     linqContext.CreateDatabase();
+                    linqContext.Connection.Close();
+                    linqContext.Connection.ConnectionString = Settings.ConnectionString;
                     dataContext.FillCardboxes();
                     dataContext.AddRootGroup();
                 }

@@ -27,6 +27,7 @@ namespace CardboxLearning
         private readonly DateTime mounted = DateTime.Now;
         private Dokan dokan;
         private DokanInstance instance;
+        private string root;
 
         private BlobFileSystem(IStreamProvider streamProvider)
         {
@@ -74,7 +75,7 @@ namespace CardboxLearning
             if (current != null)
             {
                 current.contents.Clear();
-                Dokan.Notify.Update(current.instance, BlobFolder);
+                Dokan.Notify.Update(current.instance, Path.Combine(current.root, "Blobs"));
             }
         }
 
@@ -112,7 +113,8 @@ namespace CardboxLearning
                     options.Options = DokanOptions.WriteProtection | DokanOptions.CurrentSession;
                 })
                 .Build(fileSystem);
-            TempFileHelper.Default.DokanFsRoot = drive + ":\\";
+            fileSystem.root = drive + ":\\";
+            TempFileHelper.Default.DokanFsRoot = fileSystem.root;
             return fileSystem;
         }
 

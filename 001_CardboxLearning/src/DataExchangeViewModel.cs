@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Input;
+using Castle.Core;
 using Castle.Core.Logging;
 using Common;
 using DataExchange;
@@ -59,6 +61,7 @@ namespace CardboxLearning
             }
         }
 
+        [DoNotWire]
         public ICardDataSource SourceProviderSelectedItem
         {
             get { return At(DataSourceProviders, SourceProviderSelectedIndex); }
@@ -76,6 +79,7 @@ namespace CardboxLearning
             }
         }
 
+        [DoNotWire]
         public ICardDataSink SinkProviderSelectedItem
         {
             get { return At(DataSinkProviders, SinkProviderSelectedIndex); }
@@ -173,6 +177,12 @@ namespace CardboxLearning
             var sink = SinkProviderSelectedItem;
             var sourceFile = source.IsFileNameRequired ? SourceFile : null;
             var sinkFile = sink.IsFileNameRequired ? SinkFile : null;
+            // The sink empties its file first, so the open learn package is no target.
+            if (sinkFile != null && source.IsDbFileOpen(sinkFile))
+            {
+                Messenger.Default.Send(new UserMessage(this, Application.Current.GetString("DbFileOpen")) { Category = LoggerLevel.Warn });
+                return;
+            }
             IsCopying = true;
             Task.Run(() => new DataExchanger(sink, source).Copy(sinkFile, sourceFile))
                 .ContinueWith(task =>

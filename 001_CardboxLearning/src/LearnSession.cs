@@ -84,8 +84,9 @@ namespace CardboxLearning
 		public RecordCard TakeRecordCard(bool random)
 		{
 			// The list is reloaded from the compartment once it holds no more than LowerLimit
-			// cards, and also after SelectCardbox or ResetCardbox set it to null; cards already
-			// taken are not offered again until then.
+			// cards, and also after SelectCardbox, ResetCardbox or a switch of the active
+			// compartment in CanLearn set it to null; cards already taken are not offered again
+			// until then.
 			if (cardsToLearn == null || cardsToLearn.Count <= activeCompartment.LowerLimit) {
 				cardsToLearn = activeCompartment.OrderedRecordCards;
 			}
@@ -254,6 +255,7 @@ namespace CardboxLearning
 			if (old.Number != activeCompartment.Number) {
 				old.FirePropertyChanged("IsActive");
 				activeCompartment.FirePropertyChanged("IsActive");
+				cardsToLearn = null;
 			}
 		}
 

@@ -119,6 +119,7 @@ namespace CardboxLearning
                 if (value != null)
                 {
                     SelectedGroup = value;
+                    value.IsSelected = true;
                 }
             }
         }
@@ -211,7 +212,7 @@ namespace CardboxLearning
                     LearnSession.FillRecordCards(group);
                 }
                 LearningStateMachine.ChangeTo(LearningStates.Basic);
-            }, () => InBasicMode && selectedCardbox != null);
+            }, () => LearningStateMachine.BasicSubstate == BasicSubstates.WaitingForFill && selectedCardbox != null);
 
             Reset = new RelayCommand(() =>
             {
@@ -291,17 +292,25 @@ namespace CardboxLearning
                 ((MultimediaViewModel)MultimediaViewModel).Mode = 0;
                 ShowDocked("MultimediaWindow", MultimediaViewModel);
             });
-            UseDokanFs = new RelayCommand(() => BlobFileSystem.Apply(Settings, this));
+            UseDokanFs = new RelayCommand(() =>
+            {
+                BlobFileSystem.Apply(Settings, this);
+                RenderAnew();
+            });
         }
 
         #endregion
 
         /// <summary>
-        /// A blob's content, for the blob file system.
+        /// A blob's content, for the blob file system: read on its threads through a data context
+        /// of its own, not the one the views query.
         /// </summary>
         public Stream GetStream(int id)
         {
-            return ((DatabaseDataContext)DatabaseDataContext).GetStream("Blobs", "Content", id).Result;
+            using (var dataContext = new DatabaseDataContext(Settings.ConnectionString))
+            {
+                return dataContext.GetStream("Blobs", "Content", id).Result;
+            }
         }
 
         public void Dispose()
@@ -402,7 +411,8 @@ namespace CardboxLearning
                 File.Move(Settings.DatabaseFile, newFile);
                 File.Move(oldLogFile, newLogFile);
 
-                var detach = new SqlCommand("EXEC master.dbo.sp_detach_db @dbname = @database", connection);
+                var detach = new SqlCommand("DECLARE @online nvarchar(max) = N'ALTER DATABASE ' + QUOTENAME(@database) + N' SET ONLINE'; EXEC (@online); " +
+                                            "EXEC master.dbo.sp_detach_db @dbname = @database", connection);
                 detach.Parameters.AddWithValue("@database", database);
                 detach.ExecuteNonQuery();
             }
@@ -425,12 +435,20 @@ namespace CardboxLearning
             {
                 settings.Save();
                 application.ApplyTheme();
-                RecordCard.ClearCache();
-                var card = RecordCard.Detach();
-                if (card != null)
-                {
-                    RecordCard.Attach(card);
-                }
+                RenderAnew();
+            }
+        }
+
+        /// <summary>
+        /// Forgets the rendered answers and shows the attached card anew.
+        /// </summary>
+        private void RenderAnew()
+        {
+            RecordCard.ClearCache();
+            var card = RecordCard.Detach();
+            if (card != null)
+            {
+                RecordCard.Attach(card);
             }
         }
 

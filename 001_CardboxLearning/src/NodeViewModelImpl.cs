@@ -14,7 +14,6 @@ namespace CardboxLearning
     {
         private readonly INodeManager nodeManager;
         private INodeViewModel parent;
-        private int level;
         private bool isSelected;
         private bool isChecked;
         private bool isEnabled = true;
@@ -27,6 +26,14 @@ namespace CardboxLearning
             if (nodeManager == null) throw new ArgumentNullException(nameof(nodeManager));
             ContentItem = contentItem;
             this.nodeManager = nodeManager;
+            // A record card is named by its question.
+            if (RecordCard != null)
+            {
+                RecordCard.PropertyChanged += (sender, args) =>
+                {
+                    if (args.PropertyName == nameof(Database.RecordCard.Question)) OnPropertyChanged(nameof(Name));
+                };
+            }
         }
 
         public IContentItem ContentItem { get; private set; }
@@ -86,12 +93,15 @@ namespace CardboxLearning
 
         public string SortName => (Name ?? "").ToLower();
 
+        /// <summary>
+        /// A record card is a level below its parent group.
+        /// </summary>
         public int Level
         {
-            get { return Group != null ? Group.Level : level; }
+            get { return Group != null ? Group.Level : (Parent?.Level ?? 0) + 1; }
             set
             {
-                if (Group != null) Group.Level = value; else level = value;
+                if (Group != null) Group.Level = value;
                 OnPropertyChanged(nameof(Level));
             }
         }

@@ -137,6 +137,7 @@ namespace CardboxLearning
                     return;
                 }
 
+                var wasHtmlContent = IsHtmlContent;
                 // Not HTML?
                 if (!IsHtmlContent)
                 {
@@ -153,6 +154,11 @@ namespace CardboxLearning
                         // Then store transformed Editor Content in SQL
                         recordCard.Answer = FromEditor(value);
                     }
+                }
+                // Another kind of answer is shown by the other view.
+                if (IsHtmlContent != wasHtmlContent)
+                {
+                    OnPropertyChanged(nameof(IsHtmlContent));
                 }
             }
         }
@@ -244,8 +250,9 @@ namespace CardboxLearning
             Logger.Debug(() => $"Visual Target is {dropInfo.VisualTarget.ToString()}");
             Logger.Debug(() => $"Visual Target Item is {(dropInfo.VisualTargetItem != null ? dropInfo.VisualTargetItem.ToString() : "EMPTY")}");
 
-            // Only string payloads dropped on a RecordCardControl are accepted, as a link.
-            if (dropInfo.Data is string && dropInfo.VisualTarget is RecordCardControl)
+            // Only string payloads dropped on a RecordCardControl with an HTML answer are accepted,
+            // as a link.
+            if (dropInfo.Data is string && dropInfo.VisualTarget is RecordCardControl && IsHtmlContent)
             {
                 dropInfo.Effects = DragDropEffects.Link;
                 dropInfo.DropTargetAdorner = RecordCardAdorner.Highlight;

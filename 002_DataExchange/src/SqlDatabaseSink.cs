@@ -69,6 +69,10 @@ namespace DataExchange
                 if (!ctx.DatabaseExists())
                 {
                     ctx.CreateDatabase();
+                    // CreateDatabase leaves the connection open without the file; the helpers
+                    // that reopen it need the file back in the connection string.
+                    ctx.Connection.Close();
+                    ctx.Connection.ConnectionString = connectionString;
                 }
                 else
                 {

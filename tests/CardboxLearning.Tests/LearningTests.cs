@@ -111,6 +111,28 @@ namespace CardboxLearning.Tests
         }
 
         [Fact]
+        public void AfterASwitchOfCompartmentTheCardsComeFromTheActiveOne()
+        {
+            cardbox[1].UpperLimit = 20;
+            cardbox[2].UpperLimit = 2;
+            Put(1, "a", "b", "c", "d", "e");
+            session.SelectCardbox(cardbox);
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(session.CanLearn());
+                session.TakeRecordCard(false);
+                session.ResortRecordCard(ResortMode.Succeeded, false);
+            }
+
+            Assert.True(session.CanLearn());
+            Assert.Equal(2, cardbox.ActiveNumber);
+            Assert.Equal("a", session.TakeRecordCard(false).Question);
+            session.ResortRecordCard(ResortMode.Succeeded, false);
+            Assert.Equal("c,d,e", Questions(cardbox[1]));
+            Assert.Equal("a", Questions(cardbox[3]));
+        }
+
+        [Fact]
         public void RandomLearningKeepsTheOrderOfCardsThatStay()
         {
             Put(1, "a", "b");

@@ -53,6 +53,7 @@ namespace CardboxLearning.Tests
             Assert.Same(rootNode.Items.First(), Node(root.Groups.First(g => g.Name == "imported")));
             Assert.Same(rootNode, rootNode.Items.Last().Parent);
             Assert.Equal(new[] { "q1", "q2" }, rootNode.RecordCardItems.Select(i => i.Name));
+            Assert.Equal(1, rootNode.Items.Last().Level);
             Assert.Equal("a", rootNode.Items.ElementAt(2).GetPreviousSibling().Name);
             Assert.Null(rootNode.Items.Last().GetNextSibling());
         }
