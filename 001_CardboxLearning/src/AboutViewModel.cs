@@ -38,8 +38,7 @@ namespace CardboxLearning {
             get {
                 try {
 				    // Application must be set before this property is read.
-				    Stream stream = Application.GetResourceStream("Uri3rdParty");
-
+				    using (Stream stream = Application.GetResourceStream("Uri3rdParty")) {
 					RichTextBox richTextBox = new RichTextBox();
 					// Loads the RTF into a temporary RichTextBox, then copies its blocks into a
 					// new document.
@@ -47,6 +46,7 @@ namespace CardboxLearning {
 					FlowDocument doc = new FlowDocument();
 					doc.Blocks.AddRange(richTextBox.Document.Blocks.ToList());
 					return doc;
+				    }
 				} catch (Exception e) {
 					// A failure shows a message box and returns null instead of throwing.
 					MessageBox.Show(e.Message);

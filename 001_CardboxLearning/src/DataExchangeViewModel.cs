@@ -188,13 +188,14 @@ namespace CardboxLearning
                 .ContinueWith(task =>
                 {
                     IsCopying = false;
-                    if (task.IsFaulted)
+                    // A source that refuses its file copies nothing, as does one that fails.
+                    if (task.IsFaulted || !task.Result)
                     {
                         Logger.Error("Data exchange failed", task.Exception);
                         Messenger.Default.Send(new UserMessage(this, "The cards could not be copied.")
                         {
                             Category = LoggerLevel.Error,
-                            Exception = task.Exception.InnerException
+                            Exception = task.Exception?.InnerException
                         });
                     }
                     else

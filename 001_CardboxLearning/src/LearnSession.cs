@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Data.Linq;
 using System.Linq;
 using Castle.Core.Logging;
+using Common;
 using Database;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace CardboxLearning
 {
@@ -261,8 +263,8 @@ namespace CardboxLearning
 
 		private void SubmitChanges()
 		{
-			// After the connection is disposed nothing is submitted; any error while submitting is
-			// swallowed.
+			// After the connection is disposed nothing is submitted; an error while submitting is
+			// logged and shown to the user.
 			if (connectionDisposed) {
 				return;
 			}
@@ -273,7 +275,9 @@ namespace CardboxLearning
 					return;
 				}
 				DataContext.SubmitChanges();
-			} catch (Exception) {
+			} catch (Exception ex) {
+				Logger.Error("The learning session could not be saved", ex);
+				Messenger.Default.Send(new UserMessage(this, "The learning session could not be saved.") { Category = LoggerLevel.Error, Exception = ex });
 			}
 		}
 

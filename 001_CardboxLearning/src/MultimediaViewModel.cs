@@ -148,8 +148,8 @@ namespace CardboxLearning {
 
 		public string MimeType {
 			get {
-				// The MIME type always comes from slot 0, even when Mode selects slot 1.
-				return MimeTypes.GetContentType(MultimediaFile0);
+				// The MIME type comes from the slot that Mode selects, like the dragged file.
+				return MimeTypes.GetContentType(MultimediaFile);
 			}
 		}
 

@@ -32,9 +32,9 @@ namespace CardboxLearning
             if (targetItem != null)
             {
                 Rect r = Rect.Empty;
-                // Prefers the element named "richTextAnswer" inside the target card. The cast
-                // yields null if the target is not a RecordCardControl.
-                if ((targetItem as RecordCardControl).FindName("richTextAnswer") is FrameworkElement fe)
+                // Prefers the element named "richTextAnswer" inside the target card; a target that
+                // is not a RecordCardControl has none.
+                if ((targetItem as RecordCardControl)?.FindName("richTextAnswer") is FrameworkElement fe)
                 {
                     var pos = fe.TranslatePoint(new Point(0, 0), this.AdornedElement);
                     var rect = new Rect(pos, fe.RenderSize);

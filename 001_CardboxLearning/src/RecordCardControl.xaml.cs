@@ -115,11 +115,13 @@ namespace CardboxLearning
       {
         this.InitializeComponent();
         // The logger is assigned only after InitializeComponent succeeds. If anything in the try
-        // throws, the exception is swallowed and Logger stays the NullLogger.
+        // throws, the exception is logged and thrown on, so no half-built control is used.
         this.Logger = LoggerFactory.Create(this.GetType());
       }
-      catch (System.Exception)
+      catch (System.Exception ex)
       {
+        LoggerFactory.Create(this.GetType()).Error("RecordCardControl could not be built", ex);
+        throw;
       }
     }
 

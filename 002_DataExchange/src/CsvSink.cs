@@ -56,7 +56,7 @@ namespace DataExchange
                 default:
                     break;
             }
-            writer.Write(args.Name);
+            writer.Write(Encode(args.Name));
             writer.Write(";");
 
             state = CsvExportState.Group;
@@ -73,6 +73,7 @@ namespace DataExchange
             base.CardDataSink_CardDataStarted(sender, args);
             switch (state)
             {
+                case CsvExportState.Begin:
                 case CsvExportState.Group:
                     WriteDelimiters(MaxGroupDepth - previousGroupLevel);
                     break;

@@ -52,9 +52,18 @@ namespace DataExchange
             groupingDepth = 0;
             currentLevel = 0;
 
+            // A file that cannot be opened is refused before the sink is started.
+            TextReader csvFile;
+            try
+            {
+                csvFile = new StreamReader(file, Encoding.UTF8);   // guess encoding
+            }
+            catch (IOException)
+            {
+                return false;
+            }
             FireStart();
 
-            TextReader csvFile = new StreamReader(file, Encoding.UTF8);   // guess encoding
             string line;
             while ((line = csvFile.ReadLine()) != null)
             {
@@ -64,7 +73,7 @@ namespace DataExchange
                     if (!string.IsNullOrWhiteSpace(fields[level - 1]))
                     {
                         CloseGroups(level);
-                        FireGroupStarted(level, fields[level - 1]);
+                        FireGroupStarted(level, Decode(fields[level - 1]));
                         currentLevel = level;
                     }
                 }

@@ -13,11 +13,15 @@ namespace DataExchange
             this.sink = sink;
             this.source = source;
         }
-        public void Copy(string sinkFile, string sourceFile)
+        public bool Copy(string sinkFile, string sourceFile)
         {
             sink.Create(sinkFile);
             sink.Attach(source);
-            source.Import(sourceFile);
+            // A refused file starts nothing, so the sink is ended here: it closes its file and
+            // detaches, and the next copy through it starts clean.
+            if (source.Import(sourceFile)) return true;
+            sink.CardDataSink_End(source, EventArgs.Empty);
+            return false;
         }
         private ICardDataSink sink;
         private ICardDataSource source;

@@ -7,8 +7,10 @@ namespace DataExchange
         public byte[] DownloadData(string fileId)
         {
             string format = "https://dict.leo.org/media/audio/{0}.mp3";
-            WebClient wc = new WebClient();
-            return wc.DownloadData(string.Format(format, fileId));
+            using (WebClient wc = new WebClient())
+            {
+                return wc.DownloadData(string.Format(format, fileId));
+            }
         }
     }
 }

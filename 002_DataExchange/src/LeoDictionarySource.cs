@@ -2,6 +2,8 @@ namespace DataExchange
 {
     using Common;
     using System;
+    using System.IO;
+    using System.Xml;
     using System.Xml.Linq;
 
     public class LeoDictionarySource : CardDataSource
@@ -32,9 +34,17 @@ namespace DataExchange
         }
         public override bool Import(string file)
         {
+            // A package that cannot be read is refused before the sink is started.
+            XDocument document;
+            try
+            {
+                document = XDocument.Load(file);
+            }
+            catch (Exception e) when (e is IOException || e is XmlException)
+            {
+                return false;
+            }
             FireStart();
-
-            XDocument document = XDocument.Load(file);
 
             var categories = document.Root.Descendants("cyclelisting");
             foreach (XElement category in categories)

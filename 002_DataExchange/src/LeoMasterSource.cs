@@ -3,6 +3,7 @@ namespace DataExchange
     using Common;
     using System;
     using System.IO;
+    using System.Xml;
     using System.Xml.Linq;
 
     public class LeoMasterSource : CardDataSource
@@ -31,9 +32,17 @@ namespace DataExchange
         }
         public override bool Import(string file)
         {
+            // A package that cannot be read is refused before the sink is started.
+            XDocument document;
+            try
+            {
+                document = XDocument.Load(file);
+            }
+            catch (Exception e) when (e is IOException || e is XmlException)
+            {
+                return false;
+            }
             FireStart();
-
-            XDocument document = XDocument.Load(file);
 
             string nativeLanguageId = (string)document.Root.Attribute("native");
             string foreignLanguageId = (string)document.Root.Attribute("foreign");

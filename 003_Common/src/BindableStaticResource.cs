@@ -65,11 +65,12 @@ namespace Common
             FrameworkElement targetObject = (FrameworkElement)((System.Windows.Markup.IProvideValueTarget)serviceProvider.GetService(typeof(System.Windows.Markup.IProvideValueTarget))).TargetObject;
 
             // Uses the DataContext present at this moment. A DataContext assigned later is not
-            // seen.
-            this.Binding.Source = targetObject.DataContext;
+            // seen. A Binding is sealed once used, so each evaluation binds a copy.
+            Binding binding = new Binding { Path = this.Binding.Path, Converter = this.Binding.Converter, ConverterParameter = this.Binding.ConverterParameter };
+            binding.Source = targetObject.DataContext;
 
             DependencyObject obj = new DependencyObject();
-            BindingOperations.SetBinding(obj, DummyProperty, this.Binding);
+            BindingOperations.SetBinding(obj, DummyProperty, binding);
 
             // The key is read once, right after binding. Later changes to the bound value do not
             // change the resource.

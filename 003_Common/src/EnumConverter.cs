@@ -15,7 +15,7 @@ namespace Common
     {
 
         /// <summary>
-        /// Once built, every later Convert returns this list whatever the value. A converter
+        /// Once built, every later Convert returns this list, set to the value. A converter
         /// instance shared between bindings to different enums hands the first list to all of them.
         /// </summary>
         private IEnumerable<IEnumData> enumDataList;
@@ -43,6 +43,8 @@ namespace Common
                 //viewmodel is notified when user changes target
                 //the ConvertBack is fired first in this case.
                 //then they get the list here from converter
+                //with the value the view model holds now.
+                enumDataList.First().EnumMetaData.DefinedValue = (int)value;
                 return enumDataList;
             }
 

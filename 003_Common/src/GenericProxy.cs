@@ -62,7 +62,7 @@ namespace Common
         }
         /// <summary>
         /// Only names already present in the expando are stored there; this method never adds new
-        /// names to it.
+        /// names to it, and a name found in neither makes the dynamic access fail.
         /// </summary>
         public override bool TrySetMember(SetMemberBinder binder, object value)
         {
@@ -75,6 +75,7 @@ namespace Common
                     dict[binder.Name] = value;
                     return true;
                 }
+                return false;
             }
             prop.SetValue(embeddedObject.Value, value);
             return true;            

@@ -42,7 +42,7 @@ namespace Common
             // AttachDbFilename="a.mdf"; yields a.mdf. Without a following semicolon the result is
             // empty.
             int start = index + pattern.Length + 1;
-            int end = connectionString.IndexOf(";", start) - 1;
+            int end = start < connectionString.Length ? connectionString.IndexOf(";", start) - 1 : -1;
             if (index >= 0 && end >= start)
             {
                 return connectionString.Substring(start, end - start);

@@ -33,7 +33,7 @@ namespace Common
             if (parent is DependencyObject)
                 return System.Windows.LogicalTreeHelper.GetChildren(parent as DependencyObject);
             else
-                return new System.Windows.Documents.List() as IEnumerable;
+                return new object[0];
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace Common
 
         /// <summary>
         /// Iterator method: nothing runs until enumeration starts, and the connection stays open
-        /// until every row has been read.
+        /// until every row has been read or the enumeration stops.
         /// </summary>
         public static IEnumerable<object[]> ExecuteSqlQuery(this DataContext dataContext, string sql)
         {
@@ -96,19 +96,24 @@ namespace Common
                 conn.Close();
                 throw new System.Exception("Exception executing Sql command", ex);
             }
-            // Reads outside the try, so a failure while reading skips both Close calls below.
-            while (reader.Read())
+            // The reader and connection are closed when the enumeration ends, stops early, as
+            // FirstOrDefault does, or fails while reading.
+            try
             {
-                var values = new object[reader.FieldCount];
-                reader.GetValues(values);
-                // A fresh array per row, so callers may keep earlier rows after reading later
-                // ones.
-                yield return values;
+                while (reader.Read())
+                {
+                    var values = new object[reader.FieldCount];
+                    reader.GetValues(values);
+                    // A fresh array per row, so callers may keep earlier rows after reading later
+                    // ones.
+                    yield return values;
+                }
             }
-            // Reached only when enumeration runs to the end; stopping early, as FirstOrDefault
-            // does, leaves the reader and connection open.
-            reader.Close();
-            conn.Close();
+            finally
+            {
+                reader.Close();
+                conn.Close();
+            }
         }
 
         /// <summary>
@@ -133,12 +138,18 @@ namespace Common
                 conn.Close();
                 throw new System.Exception("Exception executing Sql command", ex);
             }
-            while (reader.Read())
+            try
             {
-                yield return reader.GetFieldValue<T>(0);
+                while (reader.Read())
+                {
+                    yield return reader.GetFieldValue<T>(0);
+                }
             }
-            reader.Close();
-            conn.Close();
+            finally
+            {
+                reader.Close();
+                conn.Close();
+            }
         }
 
         public static Task<Stream> GetStream(this DataContext dataContext, string table, string column, int id)

@@ -46,9 +46,10 @@ namespace Common
 
         private string GetTempFileName(string extension)
         {
-            // Path.GetTempFileName creates an empty .tmp file; changing the extension returns a
-            // new name and leaves that file behind.
+            // Path.GetTempFileName creates an empty .tmp file; it keeps the name taken and is
+            // deleted with the others, while changing the extension returns the name used.
             var tempFile = Path.GetTempFileName();
+            tempFiles.Add(tempFile);
             if (!string.IsNullOrEmpty(extension))
             {
                 tempFile = Path.ChangeExtension(tempFile, extension);
@@ -105,8 +106,8 @@ namespace Common
             return tempFileMap[blob.Id];
         }
         /// <summary>
-        /// Deletes only the files it wrote; the id map is not cleared, so later lookups can return
-        /// deleted paths.
+        /// Deletes only the files it wrote, and forgets their ids, so a blob is written again when
+        /// asked for later.
         /// </summary>
         public void Dispose()
         {
@@ -118,6 +119,7 @@ namespace Common
                 }
             }
             tempFiles.Clear();
+            tempFileMap.Clear();
         }
     }
 }

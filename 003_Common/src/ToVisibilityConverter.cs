@@ -35,6 +35,9 @@ namespace Common
             // the value matches neither comparand.
             bool invert = (parameter != null ) && (param == "!");
 
+            // A null value matches no comparand.
+            if (value == null) return invert ? Visibility.Visible : InvisibleState;
+
             // Value and CompareTo must share a runtime type, otherwise this throws. The default
             // CompareTo is a Type object, so only Type values match it until CompareTo is set.
             if (value.GetType() == CompareTo.GetType())

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Common;
+using Microsoft.CSharp.RuntimeBinder;
 using Xunit;
 
 // ElementRepository is one shared catalogue whose entries HtmlHelper moves through; tests run one
@@ -179,6 +180,20 @@ namespace CardboxLearning.Tests
             none.IsChecked = false;
             Assert.True(all.IsChecked);
             Assert.True(fonts.IsChecked);
+        }
+
+        public class Card
+        {
+            public string Question { get; set; }
+        }
+
+        [Fact]
+        public void GenericProxyForwardsKnownMembersAndRefusesUnknownOnes()
+        {
+            dynamic proxy = new GenericProxy(typeof(Card));
+            proxy.Question = "Q";
+            Assert.Equal("Q", proxy.Question);
+            Assert.Throws<RuntimeBinderException>(() => proxy.Answer = "A");
         }
 
         [Fact]

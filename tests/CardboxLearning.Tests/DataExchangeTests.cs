@@ -24,6 +24,7 @@ namespace CardboxLearning.Tests
                 File.WriteAllBytes(folder.File("media/picture-#1.png"), new byte[] { 9, 8 });
                 File.WriteAllLines(folder.File("in.csv"), new[]
                 {
+                    ";;;Q0;A0",
                     "Animals;Mammals;Cats;Q{semi}1;line1{newline}line2 {brace}x};media/sound.mp3;media/picture-#1.png",
                     ";;;Q2;A2",
                     "Plants;;;Q3;A3",
@@ -33,6 +34,7 @@ namespace CardboxLearning.Tests
 
                 Assert.Equal(new[]
                 {
+                    ";;;Q0;A0;",
                     "Animals;Mammals;Cats;Q{semi}1;line1{newline}line2 {brace}x};out" + Path.DirectorySeparatorChar + "file-0001.mp3;out" + Path.DirectorySeparatorChar + "blob-0001-#1.png",
                     ";;;Q2;A2;",
                     "Plants;;;Q3;A3;",
@@ -110,6 +112,32 @@ namespace CardboxLearning.Tests
 
                 Assert.Equal(new[] { "English;One;;to check in (luggage);einchecken;out" + Path.DirectorySeparatorChar + "file-0001.mp3", ";;;flight;der Flug;" }, Lines(folder.File("out.csv")));
                 Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(folder.File("out/file-0001.mp3")));
+            }
+        }
+
+        [Fact]
+        public void ARefusedFileCopiesNothingAndTheSinkStartsCleanNextTime()
+        {
+            using (var folder = new TempFolder())
+            {
+                File.WriteAllText(folder.File("broken.xml"), "<vocabulary><cyclelisting>");
+                File.WriteAllLines(folder.File("in.csv"), new[] { "A;;;Q;A" });
+                var sink = Csv<CsvSink>();
+                var started = 0;
+                var dictionary = CardDataFactory.Create<LeoDictionarySource>("leoDictionaryHelper", new LeoDictionaryHelper("de", "en", null));
+                var master = Csv<LeoMasterSource>();
+                var csv = Csv<CsvSource>();
+                dictionary.Start += (s, e) => started++;
+                master.Start += (s, e) => started++;
+                csv.Start += (s, e) => started++;
+
+                Assert.False(new DataExchanger(sink, dictionary).Copy(folder.File("out.csv"), folder.File("broken.xml")));
+                Assert.False(new DataExchanger(sink, master).Copy(folder.File("out.csv"), folder.File("missing.xml")));
+                Assert.False(new DataExchanger(sink, csv).Copy(folder.File("out.csv"), folder.File("missing.csv")));
+                Assert.Equal(0, started);
+
+                Assert.True(new DataExchanger(sink, csv).Copy(folder.File("out.csv"), folder.File("in.csv")));
+                Assert.Equal(new[] { "A;;;Q;A;" }, Lines(folder.File("out.csv")));
             }
         }
 

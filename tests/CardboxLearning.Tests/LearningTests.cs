@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using Castle.Core.Logging;
+using Common;
 using Database;
+using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
 namespace CardboxLearning.Tests
@@ -12,11 +15,11 @@ namespace CardboxLearning.Tests
     {
         private readonly Group group = new Group { Name = "Words", Level = 1 };
         private readonly Cardbox cardbox = new Cardbox { ActiveNumber = 1 };
+        private readonly DatabaseDataContext dataContext = new DatabaseDataContext(TreeTests.ConnectionString);
         private readonly LearnSession session;
 
         public LearningTests()
         {
-            var dataContext = new DatabaseDataContext(TreeTests.ConnectionString);
             session = new LearnSession(dataContext) { NodeManager = new NodeManager(dataContext) };
             for (int number = 1; number <= 5; number++)
             {
@@ -162,6 +165,19 @@ namespace CardboxLearning.Tests
             Assert.Equal(4, cardbox[5].CardCount);
             Assert.False(session.CanLearn());
             Assert.Equal(1, cardbox.ActiveNumber);
+        }
+
+        [Fact]
+        public void ASessionThatCannotBeSavedIsShownAsAnError()
+        {
+            var messages = new List<UserMessage>();
+            Messenger.Default.Register<UserMessage>(this, messages.Add);
+            dataContext.Cardboxes.InsertOnSubmit(cardbox);
+            session.SelectCardbox(cardbox);
+
+            session.FinishSession();
+            Messenger.Default.Unregister(this);
+            Assert.Equal(LoggerLevel.Error, Assert.Single(messages).Category);
         }
 
         [Fact]

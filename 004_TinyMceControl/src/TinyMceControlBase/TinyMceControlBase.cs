@@ -263,6 +263,7 @@ namespace TinyMceControlBase
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -349,11 +350,13 @@ namespace TinyMceControlBase
                         var css = File.ReadAllText(fn);
                         this.SetStyleSheet(css);
                     }
-                    this.AddContextMenuHandler();
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
+                // The context menu is taken over with or without the style sheet.
+                this.AddContextMenuHandler();
             }
             else if (this.EditorMode)
             {
