@@ -168,7 +168,7 @@ namespace CardboxLearning
             {
                 dialog.InitialDirectory = present.DirectoryName;
             }
-            return dialog.ShowDialog(Window) == true ? (string)dialog.FileName : null;
+            return dialog.ShowDialog(Window) == true ? dialog.FileName : null;
         }
 
         private void RunCopy()

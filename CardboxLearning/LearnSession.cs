@@ -215,8 +215,6 @@ namespace CardboxLearning
 		
 		private void ResortTo(Compartment compartment)
 		{
-			var recsToSubmitChanges = new List<CardboxRecordCard>();
-			recsToSubmitChanges.Add(cardboxRecordCard);
 			cardboxRecordCard.Compartment = compartment;
 			int maxOrder = 0;
 			if (compartment.RecordCards.Any()) {
@@ -239,7 +237,7 @@ namespace CardboxLearning
 		{
 			// Only compartments up to number 4 are checked, so the switch never moves past
 			// compartment 4.
-			if (activeCompartmentNo + 1 < 5) {
+			if (activeCompartmentNo + 1 < DatabaseDataContext.CompartmentCount) {
 				var nextCompartment = cardbox[activeCompartmentNo + 1];
 				if (nextCompartment.RecordCards.Count >= nextCompartment.UpperLimit) {
 					activeCompartmentNo++;

@@ -353,7 +353,7 @@ namespace CardboxLearning
             dialog.InitialDirectory = Settings.DefaultDatabaseFolder;
             dialog.Filter = application.GetString("LearnPackageFilter");
             dialog.DefaultExt = "mdf";
-            return dialog.ShowDialog(window) == true ? (string)dialog.FileName : null;
+            return dialog.ShowDialog(window) == true ? dialog.FileName : null;
         }
 
         private void CreateLearnPackage()

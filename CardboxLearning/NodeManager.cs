@@ -33,7 +33,7 @@ namespace CardboxLearning {
 					yield break;
 				}
 				// When several groups have level 0, the first one is used as the root.
-				IContentItem rootItem = dataContext.Groups.Where(g => g.Level == 0).First() as IContentItem;
+				IContentItem rootItem = dataContext.Groups.Where(g => g.Level == 0).First();
 				root = GetUniqueInstance(rootItem);
 				yield return root;
 			}

@@ -234,8 +234,7 @@ namespace CardboxLearning
             {
                 foreach (var entry in nodeManager.CutEntries) entry.IsCut = false;
             }
-            var root = Root;
-            var checkedEntries = Descendants(root).Where(n => n.IsChecked).ToList();
+            var checkedEntries = Descendants(Root).Where(n => n.IsChecked).ToList();
             nodeManager.CutEntries = checkedEntries.Any() ? checkedEntries : new List<INodeViewModel> { this };
             foreach (var entry in nodeManager.CutEntries) entry.IsCut = true;
         }

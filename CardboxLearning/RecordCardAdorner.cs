@@ -37,7 +37,6 @@ namespace CardboxLearning
                 if ((targetItem as RecordCardControl)?.FindName("richTextAnswer") is FrameworkElement fe)
                 {
                     var pos = fe.TranslatePoint(new Point(0, 0), this.AdornedElement);
-                    var rect = new Rect(pos, fe.RenderSize);
 
                     // Shifts the outline one unit to the right.
                     pos.Offset(1.0, 0.0);

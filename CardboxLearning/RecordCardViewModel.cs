@@ -399,8 +399,7 @@ namespace CardboxLearning
                     stream = task.Result;
                 }
 
-                var type = blob.Extension;
-                var result = TempFileHelper.Default.GetTempFile(type, stream, blob.Id);
+                var result = TempFileHelper.Default.GetTempFile(blob.Extension, stream, blob.Id);
 
                 helper.Src = result;
 

@@ -91,7 +91,7 @@ namespace Common
         /// </summary>
         public Object Target
         {
-            get { return (Object)this.GetValue(TargetProperty); }
+            get { return this.GetValue(TargetProperty); }
             set { this.SetValue(TargetProperty, value); }
         }
 
@@ -100,7 +100,7 @@ namespace Common
         /// </summary>
         public Object Source
         {
-            get { return (Object)this.GetValue(SourceProperty); }
+            get { return this.GetValue(SourceProperty); }
             set { this.SetValue(SourceProperty, value); }
         }
         #endregion //Public Properties
@@ -119,9 +119,6 @@ namespace Common
 
             if (CopyAlways || this.Source != this.Target)
             {
-                BindingExpression bs = GetBindingExpression(BindingReflector.SourceProperty);
-                BindingExpression bt = GetBindingExpression(BindingReflector.TargetProperty);
-
                 // Source and Target are compared by reference. This local set replaces a OneWay
                 // binding on Target, while a TwoWay binding pushes the value on to its source.
                 this.Target = this.Source;
@@ -138,12 +135,12 @@ namespace Common
 
         private static object OnCoerceTarget(DependencyObject d, object baseValue)
         {
-            BindingReflector bb = d as BindingReflector;
+            BindingReflector reflector = d as BindingReflector;
             if (baseValue != null)
             {
                 return baseValue;
             }
-            return bb.Target;
+            return reflector.Target;
         }
 
         /// <summary>

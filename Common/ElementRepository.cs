@@ -84,14 +84,14 @@ namespace Common
 
         public ElementInfo FromName(string name)
         {
-            var elementInfo0 = ElementInfos.Where(ei => ei.Name == name);
+            var matches = ElementInfos.Where(ei => ei.Name == name);
             // Throws both when no kind has the name and when several share it, so an unknown name
             // is an exception, not null.
-            if (elementInfo0.Count() != 1)
+            if (matches.Count() != 1)
             {
                 throw new InvalidOperationException("Name of Element not unique.");
             }
-            return elementInfo0.FirstOrDefault();
+            return matches.FirstOrDefault();
         }
 
         public bool IsOneOf(string file, MultimediaType multimediaType)

@@ -116,8 +116,8 @@ namespace Common
             var result = from node in document.DocumentNode.Descendants()
                          where list.Contains(node.Name) select node;
 
-            var save_html_node = multimediaNode;
-            var save_ele_type = elementInfo;
+            var savedMultimediaNode = multimediaNode;
+            var savedElementInfo = elementInfo;
 
             foreach (var node in result)
             {
@@ -126,39 +126,39 @@ namespace Common
 
                 // SelectNode and DeselectNode wrap both the predicate and the yield, so the
                 // selection stays active while the consumer handles the node.
-                var save_node = elementInfo.SelectNode(node);
+                var previousNode = elementInfo.SelectNode(node);
                 if (predicate(node)) yield return node;
-                elementInfo.DeselectNode(save_node);
+                elementInfo.DeselectNode(previousNode);
             }
 
-            multimediaNode = save_html_node;
-            elementInfo = save_ele_type;
+            multimediaNode = savedMultimediaNode;
+            elementInfo = savedElementInfo;
         }
 
         public IEnumerable<string> GetMultimediaNodes(Func<string, bool> predicate)
         {
-            Func<HtmlNode, bool> p00 = node => true;
+            Func<HtmlNode, bool> anyNode = node => true;
             // Src must be read inside Select, while the iterator is still on this node. Reading it
             // after ToList would give the wrong value.
-            Func<HtmlNode, string> p01 = node => Src;
+            Func<HtmlNode, string> toSrc = node => Src;
 
-            return GetMultimediaNodes(p00).Select(p01).Where(src => predicate(src));
+            return GetMultimediaNodes(anyNode).Select(toSrc).Where(src => predicate(src));
         }
 
         public IEnumerable<string> LocalMultimediaFiles
         {
             get
             {
-                Func<HtmlNode, bool> p00 = node =>
+                Func<HtmlNode, bool> isLocalFile = node =>
                 {
                     string src = Src;
                     return !src.StartsWith("#") && !Reference.StartsWith("#") && !src.StartsWith("file:") && !src.StartsWith("tinymce");
                 };
 
-                Func<HtmlNode, string> p01 = node => Src;
+                Func<HtmlNode, string> toSrc = node => Src;
                 // If a file is missing, this throws part-way through, after the earlier paths have
                 // already been yielded.
-                foreach(string src in GetMultimediaNodes(p00).Select(p01))
+                foreach(string src in GetMultimediaNodes(isLocalFile).Select(toSrc))
                 {
                     if (!File.Exists(src))
                         throw new FileNotFoundException("The Multimedia file was not found", Path.GetFileName(src));
@@ -172,8 +172,8 @@ namespace Common
         {
             get
             {
-                Func<string, bool> p00 = src => src.StartsWith("#");
-                return GetMultimediaNodes(p00);
+                Func<string, bool> isReference = src => src.StartsWith("#");
+                return GetMultimediaNodes(isReference);
             }
         }
 
@@ -181,8 +181,8 @@ namespace Common
         {
             get
             {
-                Func<string, bool> p00 = src => src.StartsWith("file:") || src.StartsWith("tinymce");
-                return GetMultimediaNodes(p00);
+                Func<string, bool> isRelativeFile = src => src.StartsWith("file:") || src.StartsWith("tinymce");
+                return GetMultimediaNodes(isRelativeFile);
             }
         }
 
@@ -191,14 +191,14 @@ namespace Common
             get
             {
                 // Matches media whose source is not a "#" reference but whose backup is one.
-                Func<HtmlNode, bool> p00 = node =>
+                Func<HtmlNode, bool> isTempFile = node =>
                {
                    string src = Src;
                    return !src.StartsWith("#") && Reference.StartsWith("#");
                };
 
-                Func<HtmlNode, string> p01 = node => elementInfo.Source;
-                return GetMultimediaNodes(p00).Select(p01);
+                Func<HtmlNode, string> toSrc = node => elementInfo.Source;
+                return GetMultimediaNodes(isTempFile).Select(toSrc);
             }
         }
         

@@ -36,7 +36,7 @@ namespace DataExchange
             }
             else
             {
-                Content = (Stream)null;
+                Content = null;
                 Hash = 0;
                 Type = String.Empty;
             }

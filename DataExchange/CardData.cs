@@ -59,8 +59,7 @@ namespace DataExchange
         {
             get
             {
-                var ext = FileExtension;
-                if (ext == "mdf")
+                if (FileExtension == "mdf")
                     return new List<FileInfo>();
                 else
                     return PresentFilesProvider.GetFiles(FileExtension);

@@ -51,7 +51,7 @@ namespace TinyMceControl
 
         protected override void NavigateToString(string content)
         {
-            this.webBrowserControl.NavigateToString((string)content);
+            this.webBrowserControl.NavigateToString(content);
         }
 
         protected override bool DocumentExists => this.webBrowserControl.Document != null;

@@ -346,8 +346,8 @@ namespace TinyMceControlBase
                 {
                     if (!string.IsNullOrEmpty(this.ContentCss))
                     {
-                        var fn = Path.Combine(this.DocumentFolder, this.ContentCss);
-                        var css = File.ReadAllText(fn);
+                        var cssFile = Path.Combine(this.DocumentFolder, this.ContentCss);
+                        var css = File.ReadAllText(cssFile);
                         this.SetStyleSheet(css);
                     }
                 }
@@ -405,7 +405,7 @@ namespace TinyMceControlBase
             {
                 // Switches the editor with id 'tinyMceEditor' to full screen once it has
                 // initialized. The template's editor must use that id.
-                var f = "setup: function(ed) \r\n" +
+                var setup = "setup: function(ed) \r\n" +
                         "                    {\r\n" +
                         "                        ed.on('init', function(e) \r\n" +
                         "                        {\r\n" +
@@ -413,7 +413,7 @@ namespace TinyMceControlBase
                         "                        });\r\n" +
                         "                    }, \n";
 
-                return this.FullScreen ? f : "";
+                return this.FullScreen ? setup : "";
             }
         }
 
@@ -456,27 +456,27 @@ namespace TinyMceControlBase
         {
             get
             {
-                string temp = "";
+                string skin = "";
                 switch (this.Skin)
                 {
                     case Skin.Charcoal:
-                        temp = "charcoal";
+                        skin = "charcoal";
                         break;
                     case Skin.PepperGrinder:
-                        temp = "pepper-grinder";
+                        skin = "pepper-grinder";
                         break;
                     case Skin.Tundora:
-                        temp = "tundora";
+                        skin = "tundora";
                         break;
                     case Skin.Xenmce:
-                        temp = "xenmce";
+                        skin = "xenmce";
                         break;
                     // Any Skin value without its own case maps to "lightgray".
                     default:
-                        temp = "lightgray";
+                        skin = "lightgray";
                         break;
                 }
-                return string.Format("skin: \"{0}\", \n", temp);
+                return string.Format("skin: \"{0}\", \n", skin);
             }
         }
 
@@ -484,23 +484,23 @@ namespace TinyMceControlBase
         {
             get
             {
-                string temp = "";
+                string toolbar = "";
                 // For example, Undo plus Lists gives toolbar: "undo redo | bullist numlist | ",
                 // with the trailing separator kept.
                 if ((this.Toolbars & Toolbars.Undo) != 0)
-                    temp += "undo redo | ";
+                    toolbar += "undo redo | ";
                 if ((this.Toolbars & Toolbars.Fonts) != 0)
-                    temp += "styleselect fontselect fontsizeselect | ";
+                    toolbar += "styleselect fontselect fontsizeselect | ";
                 if ((this.Toolbars & Toolbars.Formatting) != 0)
-                    temp += "bold italic forecolor backcolor | ";
+                    toolbar += "bold italic forecolor backcolor | ";
                 if ((this.Toolbars & Toolbars.Justify) != 0)
-                    temp += "alignleft aligncenter alignright alignjustify indent outdent | ";
+                    toolbar += "alignleft aligncenter alignright alignjustify indent outdent | ";
                 if ((this.Toolbars & Toolbars.Lists) != 0)
-                    temp += "bullist numlist | ";
+                    toolbar += "bullist numlist | ";
                 if ((this.Toolbars & Toolbars.Objects) != 0)
-                    temp += "hr link image emoticons | ";
+                    toolbar += "hr link image emoticons | ";
 
-                return string.Format("toolbar: \"{0}\", \n", temp);
+                return string.Format("toolbar: \"{0}\", \n", toolbar);
             }
         }
 
@@ -508,19 +508,19 @@ namespace TinyMceControlBase
         {
             get
             {
-                var temp = "";
+                var plugins = "";
                 // Emits the lowercased name of each enum value that shares a bit with Plugins,
                 // skipping All and None. The enum names must therefore match the editor's plugin
                 // names. The list keeps a trailing comma.
                 foreach (var itm in Enum.GetValues(this.Plugins.GetType()))
                 {
                     if (((Plugins) itm) == Plugins.All || ((Plugins) itm) == Plugins.None ||
-                        (((Plugins) Plugins & ((Plugins) itm)) == 0))
+                        ((Plugins & ((Plugins) itm)) == 0))
                         continue;
 
-                    temp += Enum.GetName(typeof (Plugins), itm).ToLower() + ",";
+                    plugins += Enum.GetName(typeof (Plugins), itm).ToLower() + ",";
                 }
-                return string.Format("plugins: \"{0}\", \n", temp);
+                return string.Format("plugins: \"{0}\", \n", plugins);
             }
         }
     }
